@@ -62,9 +62,6 @@ namespace OFD_Prisabex
             {
                 // 读取 Int 类型值 
                 object value = key.GetValue("ConvertCount", 0);  //默认为0
-                // The stored count is reset to 0 as soon as it is read.
-                SaveIntToRegistry(0);
-
                 key.Close();
 
                 // 将获取的值转换为 Int 类型 

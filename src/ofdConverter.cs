@@ -575,11 +575,10 @@ namespace OFD_Prisabex
                 using (var input = new FileStream(txtFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var pdfFilePath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(txtFilePath) + ".pdf");
-                    ConvertDocxToPdf(txtFilePath, pdfFilePath, progress);
-                    ConvertPdfToOfd(pdfFilePath, ofdFilePath, progress, isVip);
+                    bool success = ConvertDocxToPdf(txtFilePath, pdfFilePath, progress) && ConvertPdfToOfd(pdfFilePath, ofdFilePath, progress, isVip);
                     File.Delete(pdfFilePath);
+                    return success;
                 }
-                return true;
             }
             catch (Exception ex)
             {
@@ -802,9 +801,9 @@ namespace OFD_Prisabex
                                     throw new ArgumentException("Unsupported image format: " + imageFormat);
                             }
                         }
-                        // For 10 pages, page 1 reports 50 + (int)(2 / 10 * 30) = 56 and page 10
-                        // reports 83. 100 is reported only after the loop.
-                        int overallPercentage = 50 + (int)(((double)(i + 1) / totalPages) * 30); // 转换到图片阶段进度范围为50到80
+                        // For 10 pages, page 1 reports 50 + (int)(1 / 10 * 30) = 53 and page 10
+                        // reports 80. 100 is reported only after the loop.
+                        int overallPercentage = 50 + (int)(((double)i / totalPages) * 30); // 转换到图片阶段进度范围为50到80
                         progress?.Report(overallPercentage);
                         // "page" is the number of pages per merged image. With 7 pages and page =
                         // 3, this writes _1 (pages 1–3), _2 (4–6) and _3 (7). If page is zero,
