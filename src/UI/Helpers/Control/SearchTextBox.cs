@@ -4,4 +4,8 @@ using System.Windows.Controls;
 namespace OFD_Prisabex.UI.Helpers.Control
 {
     public delegate void SearchTextChangedEventHandler(object sender, SearchTextChangedEventArgs e);
+
+    public class SearchTextChangedEventArgs : RoutedEventArgs
+    {
+    }
 }
