@@ -12,7 +12,6 @@ using OFD_Prisabex.MvvM.Models;
 using Gecko;
 using System.Windows.Forms.Integration;
 using System.Text.RegularExpressions;
-using ThoughtWorks.QRCode.Codec;
 
 namespace OFD_Prisabex.MvvM.View.Logins
 {
