@@ -402,6 +402,8 @@ namespace OFD_Prisabex
                 {
                     folder = OutputPath;
                 }
+                // The default and custom folders end in 全方位OFD转换器, which may not exist yet.
+                Directory.CreateDirectory(folder);
                 // Created on the UI thread inside the click handler, so Progress<int> posts each
                 // reported value back to that thread and the bound progress bar can be updated
                 // directly.

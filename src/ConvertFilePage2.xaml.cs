@@ -266,6 +266,8 @@ namespace OFD_Prisabex
                     {
                         folder = OutputPath;
                     }
+                    // The default and custom folders end in 全方位OFD转换器, which may not exist yet.
+                    Directory.CreateDirectory(folder);
                     // Progress<int> captures the UI synchronization context when it is created
                     // here, so reports from the worker task update the item on the UI thread.
                     Progress<int> progress = new Progress<int>(value => fileItem.progress = value);

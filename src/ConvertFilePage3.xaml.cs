@@ -379,6 +379,8 @@ namespace OFD_Prisabex
                     {
                         folder = OutputPath;
                     }
+                    // The default and custom folders end in 全方位OFD转换器, which may not exist yet.
+                    Directory.CreateDirectory(folder);
                     // Written inside the task and read by the continuation, which only runs after
                     // the task has finished.
                     bool success = true;
