@@ -5,10 +5,8 @@ using System.Text;
 using Aspose.Cells;
 using Aspose.Pdf;
 using Aspose.Pdf.Devices;
-using Aspose.Pdf.Operators;
 using Aspose.Slides;
 using Aspose.Slides.Export;
-using Aspose.Slides.SlideShow;
 using System.IO;
 using System.Threading.Tasks;
 using Document = Aspose.Pdf.Document;
@@ -21,14 +19,12 @@ using Aspose.Words;
 using System.Drawing.Text;
 using System.Windows;
 using Aspose.Imaging;
-using Aspose.Imaging.FileFormats.Png;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Color = Aspose.Imaging.Color;
 using Point = System.Drawing.Point;
 using Rectangle = Aspose.Imaging.Rectangle;
 using Spire.Pdf.Conversion;
-using Aspose.Pdf.Vector;
 
 namespace OFD_Prisabex
 {
