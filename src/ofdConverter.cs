@@ -105,9 +105,10 @@ namespace OFD_Prisabex
                     }
                     else
                     {
-                        // The full conversion goes to temp2.pdf beside the source. It is deleted
-                        // once the first pages have been copied into pdfFilePath.
-                        string temp2 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(ofdFilePath), "temp2.pdf");
+                        // The full conversion goes to <name>.temp2.pdf beside the source, so that
+                        // files converted together do not share it. It is deleted once the first
+                        // pages have been copied into pdfFilePath.
+                        string temp2 = System.IO.Path.ChangeExtension(ofdFilePath, ".temp2.pdf");
 
                         converter.ToPdf(temp2);
                         using (var sourceDoc = new Spire.Pdf.PdfDocument())
@@ -154,7 +155,7 @@ namespace OFD_Prisabex
                     }
                     else
                     {
-                        string temp2 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(ofdFilePath), "temp2.pdf");
+                        string temp2 = System.IO.Path.ChangeExtension(ofdFilePath, ".temp2.pdf");
                         pdfDocument.Save(temp2);
                         using (var sourceDoc = new Spire.Pdf.PdfDocument())
                         {
@@ -289,12 +290,12 @@ namespace OFD_Prisabex
         }
 
         /// <summary>
-        /// The intermediate PDF is temp.pdf in the source folder. It is removed in finally whether
-        /// either step fails or throws.
+        /// The intermediate PDF is &lt;name&gt;.temp.pdf in the source folder. It is removed in
+        /// finally whether either step fails or throws.
         /// </summary>
         public static bool ConvertOfdToWord(string ofdFilePath, string docFilePath, IProgress<int> progress, bool isVip)
         {
-            string tempPdfPath = Path.Combine(Path.GetDirectoryName(ofdFilePath), "temp.pdf");
+            string tempPdfPath = Path.ChangeExtension(ofdFilePath, ".temp.pdf");
             try
             {
                 if (!ConvertOfdToPdf(ofdFilePath, tempPdfPath, progress, isVip))
@@ -399,15 +400,16 @@ namespace OFD_Prisabex
                         var linkedTokenSource = new CancellationTokenSource();
                         CancellationToken token = linkedTokenSource.Token;
                         Task.Factory.StartNew(() => SimulateProgress(50, 90, progress, token));
-                        // For non-VIP users, the first three pages are copied into temp.pdf beside
-                        // the output. That file is reloaded into the same document object, saved
-                        // as OFD, closed and then deleted.
+                        // For non-VIP users, the first three pages are copied into <name>.temp.pdf
+                        // beside the output, so that files converted together do not share it.
+                        // That file is reloaded into the same document object, saved as OFD,
+                        // closed and then deleted.
                         if (!isVip)
                         {
                             using (var sourceDoc = new Spire.Pdf.PdfDocument())
                             {
                                 sourceDoc.LoadFromFile(pdfFilePath);
-                                var temp = Path.Combine(Path.GetDirectoryName(ofdFilePath), "temp.pdf");
+                                var temp = Path.ChangeExtension(ofdFilePath, ".temp.pdf");
                                 using (var tempDoc = new Spire.Pdf.PdfDocument())
                                 {
                                     int count = Math.Min(3, sourceDoc.Pages.Count);
