@@ -71,7 +71,8 @@ namespace AsposeSpire.PdfWork
         /// PdfSharpCore has one font resolver per process, which cannot be changed once a font is
         /// used: before any is, this installs Ofdrw.Net's over one that answers a family that is
         /// not installed (an OFD's 宋体, say) with a font that has Chinese and Latin letters where
-        /// one is installed, as SimHei is on Chinese Windows, else with a Latin one.
+        /// one is installed, as SimHei is on Chinese Windows or LXGW WenKai (Debian's
+        /// fonts-lxgw-wenkai) on Linux, else with a Latin one.
         /// </summary>
         internal static void EnsureResolver()
         {
@@ -87,7 +88,7 @@ namespace AsposeSpire.PdfWork
 
         private sealed class FallbackResolver : IFontResolver
         {
-            private static readonly string[] Fallbacks = { "SimHei", "DengXian", "Arial", "Liberation Sans", "DejaVu Sans" };
+            private static readonly string[] Fallbacks = { "SimHei", "DengXian", "LXGW WenKai", "Arial", "Liberation Sans", "DejaVu Sans" };
             private readonly PdfSharpCore.Utils.FontResolver _installed = new PdfSharpCore.Utils.FontResolver { NullIfFontNotFound = true };
 
             public string DefaultFontName
