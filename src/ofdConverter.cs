@@ -80,6 +80,15 @@ namespace OFD_Prisabex
             }
         }
         /// <summary>
+        /// A new name in the system temp folder for an intermediate PDF, so that no file of the
+        /// user's is overwritten and files converted together, even two of the same name, never
+        /// share one.
+        /// </summary>
+        private static string NewTempPdfPath()
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+        }
+        /// <summary>
         /// OFD to PDF with the Spire converter, falling back to the Aspose OFD loader if that
         /// throws. When isVip is false, only the first three pages reach pdfFilePath. Returns false
         /// only after both converters have failed.
@@ -105,10 +114,9 @@ namespace OFD_Prisabex
                     }
                     else
                     {
-                        // The full conversion goes to <name>.temp2.pdf beside the source, so that
-                        // files converted together do not share it. It is deleted once the first
-                        // pages have been copied into pdfFilePath.
-                        string temp2 = System.IO.Path.ChangeExtension(ofdFilePath, ".temp2.pdf");
+                        // The full conversion goes to a temp PDF of its own. It is deleted once
+                        // the first pages have been copied into pdfFilePath.
+                        string temp2 = NewTempPdfPath();
 
                         converter.ToPdf(temp2);
                         using (var sourceDoc = new Spire.Pdf.PdfDocument())
@@ -155,7 +163,7 @@ namespace OFD_Prisabex
                     }
                     else
                     {
-                        string temp2 = System.IO.Path.ChangeExtension(ofdFilePath, ".temp2.pdf");
+                        string temp2 = NewTempPdfPath();
                         pdfDocument.Save(temp2);
                         using (var sourceDoc = new Spire.Pdf.PdfDocument())
                         {
@@ -277,6 +285,8 @@ namespace OFD_Prisabex
                             writer.WriteLine();
                         }
                     }
+                    // Closed so that the intermediate PDF is no longer held and can be deleted.
+                    doc.Close();
                     linkedTokenSource.Cancel();
                 }
 
@@ -290,12 +300,12 @@ namespace OFD_Prisabex
         }
 
         /// <summary>
-        /// The intermediate PDF is &lt;name&gt;.temp.pdf in the source folder. It is removed in
-        /// finally whether either step fails or throws.
+        /// The intermediate PDF is a new file in the system temp folder. It is removed in finally
+        /// whether either step fails or throws.
         /// </summary>
         public static bool ConvertOfdToWord(string ofdFilePath, string docFilePath, IProgress<int> progress, bool isVip)
         {
-            string tempPdfPath = Path.ChangeExtension(ofdFilePath, ".temp.pdf");
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertOfdToPdf(ofdFilePath, tempPdfPath, progress, isVip))
@@ -327,8 +337,8 @@ namespace OFD_Prisabex
 
         public static bool ConvertOFDToTXT(string ofdFilePath, string txtFilePath, IProgress<int> progress, bool isVip)
         {
-            // The intermediate PDF goes to the system temp folder under the source's base name.
-            string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(ofdFilePath) + ".pdf");
+            // The intermediate PDF goes to a new file in the system temp folder.
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertOfdToPdf(ofdFilePath, tempPdfPath, progress, isVip))
@@ -400,16 +410,15 @@ namespace OFD_Prisabex
                         var linkedTokenSource = new CancellationTokenSource();
                         CancellationToken token = linkedTokenSource.Token;
                         Task.Factory.StartNew(() => SimulateProgress(50, 90, progress, token));
-                        // For non-VIP users, the first three pages are copied into <name>.temp.pdf
-                        // beside the output, so that files converted together do not share it.
-                        // That file is reloaded into the same document object, saved as OFD,
-                        // closed and then deleted.
+                        // For non-VIP users, the first three pages are copied into a temp PDF of
+                        // their own. That file is reloaded into the same document object, saved as
+                        // OFD, closed and then deleted.
                         if (!isVip)
                         {
                             using (var sourceDoc = new Spire.Pdf.PdfDocument())
                             {
                                 sourceDoc.LoadFromFile(pdfFilePath);
-                                var temp = Path.ChangeExtension(ofdFilePath, ".temp.pdf");
+                                var temp = NewTempPdfPath();
                                 using (var tempDoc = new Spire.Pdf.PdfDocument())
                                 {
                                     int count = Math.Min(3, sourceDoc.Pages.Count);
@@ -511,7 +520,7 @@ namespace OFD_Prisabex
 
         public static bool ConvertTxtToOfd(string txtFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
         {
-            string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(txtFilePath) + ".pdf");
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertTxtToPdfAsync(txtFilePath, tempPdfPath, progress))
@@ -563,8 +572,8 @@ namespace OFD_Prisabex
         }
 
         /// <summary>
-        /// Goes through a PDF in the system temp folder named after the input file, then applies
-        /// the same page rule as ConvertPdfToOfd.
+        /// Goes through a new PDF in the system temp folder, then applies the same page rule as
+        /// ConvertPdfToOfd.
         /// </summary>
         public static bool ConvertDocxToOfd(string txtFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
         {
@@ -572,7 +581,7 @@ namespace OFD_Prisabex
             {
                 using (var input = new FileStream(txtFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    var pdfFilePath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(txtFilePath) + ".pdf");
+                    var pdfFilePath = NewTempPdfPath();
                     bool success = ConvertDocxToPdf(txtFilePath, pdfFilePath, progress) && ConvertPdfToOfd(pdfFilePath, ofdFilePath, progress, isVip);
                     File.Delete(pdfFilePath);
                     return success;
@@ -614,7 +623,7 @@ namespace OFD_Prisabex
 
         public static bool ConvertExcelToOfd(string excelFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
         {
-            string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(excelFilePath) + ".pdf");
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertExcelToPdf(excelFilePath, tempPdfPath, progress))
@@ -670,7 +679,7 @@ namespace OFD_Prisabex
 
         public static bool ConvertPptToOfd(string pptFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
         {
-            string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(pptFilePath) + ".pdf");
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertPptToPdf(pptFilePath, tempPdfPath, progress))
@@ -1341,7 +1350,7 @@ namespace OFD_Prisabex
         /// </summary>
         public static bool ConvertImageToOfd(string imageFilePath, string ofdFilePath, IProgress<int> progress)
         {
-            string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(imageFilePath) + ".pdf");
+            string tempPdfPath = NewTempPdfPath();
             try
             {
                 if (!ConvertImageToPdf(imageFilePath, tempPdfPath, progress))
@@ -1371,14 +1380,16 @@ namespace OFD_Prisabex
         }
 
         /// <summary>
-        /// The intermediate PDF is named after the OFD output in the system temp folder.
+        /// The intermediate PDF is named after the OFD output in the system temp folder. Returns
+        /// false when the PDF to OFD step fails.
         /// </summary>
-        public static void ConvertImagesToOfd(string[] imagesFilePath, string ofdFilePath)
+        public static bool ConvertImagesToOfd(string[] imagesFilePath, string ofdFilePath)
         {
             string tempPdfPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(ofdFilePath) + ".pdf");
             ConvertImagesToPdf(imagesFilePath, tempPdfPath);
-            ConvertPdfToOfd(tempPdfPath, ofdFilePath, true);
+            bool success = ConvertPdfToOfd(tempPdfPath, ofdFilePath, true);
             File.Delete(tempPdfPath);
+            return success;
         }
 
         /// <summary>
