@@ -438,7 +438,8 @@ namespace OFD_Prisabex
                     return new { success = isSuccess, outputPath, fileItem };
                 }).ContinueWith(t =>
                 {
-                    var result = t.Result;
+                    // A converter that throws faults the task, and the file counts as failed.
+                    var result = t.IsFaulted ? new { success = false, outputPath, fileItem } : t.Result;
                     // Holds the output of whichever file finished most recently; the open link and
                     // the success window both use it.
                     this.OutputFilePath = result.outputPath;
@@ -470,8 +471,7 @@ namespace OFD_Prisabex
                     // Completions are counted atomically; the task that brings the count to
                     // totalFiles shows the summary. With 3 files, the third completion makes it 3
                     // and the result window opens.
-                    Interlocked.Increment(ref completedFiles);
-                    if (completedFiles == totalFiles || (!isVip && ConvertCount >= 5))
+                    if (Interlocked.Increment(ref completedFiles) == totalFiles || (!isVip && ConvertCount >= 5))
                     {
                         Dispatcher.Invoke(() =>
                         {
@@ -518,8 +518,9 @@ namespace OFD_Prisabex
                 {
                     // 获取用户选择的文件夹路径
                     string selectedFolderPath = folderDialog.SelectedPath;
-                    // Only an OK result changes the path.
-                    OutputPath = selectedFolderPath;
+                    // Only an OK result changes the path, to the tool's subfolder of the one
+                    // picked: D:\Out gives D:\Out\全方位OFD转换器.
+                    OutputPath = System.IO.Path.Combine(selectedFolderPath, "全方位OFD转换器");
                 }
             }
         }
@@ -548,10 +549,7 @@ namespace OFD_Prisabex
                         isSourcePath = false;
                         CmbItem_setOutputPath();
                         bdrGoToOutputPath.Visibility = Visibility.Visible;
-                        // The tool's subfolder is appended to whatever OutputPath holds after the
-                        // dialog; picking D:\Out gives D:\Out\全方位OFD转换器. Resetting to index 0
-                        // fires this handler again with the OutputPath tag.
-                        OutputPath = System.IO.Path.Combine(new[] { OutputPath + "\\全方位OFD转换器" });
+                        // Resetting to index 0 fires this handler again with the OutputPath tag.
                         cmbFilePath.SelectedIndex = 0;
                         break;
                 }

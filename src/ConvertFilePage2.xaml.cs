@@ -305,7 +305,8 @@ namespace OFD_Prisabex
                         return new { success, outputPath, fileItem };  
                     }).ContinueWith(t =>   
                     {  
-                        var result = t.Result;   
+                        // A converter that throws faults the task, and the file counts as failed.
+                        var result = t.IsFaulted ? new { success = false, outputPath, fileItem } : t.Result;
                         // Whichever file finishes last leaves its path here, and that path is
                         // passed to SuccessWindow.
                         _outputFilePath = result.outputPath;
@@ -378,7 +379,9 @@ namespace OFD_Prisabex
                 if (folderDialog.ShowDialog() == DialogResult.OK)
                 {
                     string selectFolder = folderDialog.SelectedPath;
-                    OutputPath = selectFolder;
+                    // The fixed subfolder is added to the folder picked. For example, D:\Out
+                    // becomes D:\Out\全方位OFD转换器.
+                    OutputPath = Path.Combine(selectFolder, "全方位OFD转换器");
                 }
             }
         }
@@ -395,9 +398,6 @@ namespace OFD_Prisabex
                         isSourcePath = false;
                         CmbItem_setOutputPath();
 
-                        // The fixed subfolder is appended whether or not a folder was picked. For
-                        // example, D:\Out becomes D:\Out\全方位OFD转换器.
-                        OutputPath = Path.Combine(OutputPath + "\\全方位OFD转换器");
                         // Returning to the first item shows the new OutputPath. It fires this
                         // handler again with the OutputPath tag, which re-shows the folder button
                         // and keeps isSourcePath false.

@@ -446,6 +446,13 @@ namespace OFD_Prisabex
                         }
                     }).ContinueWith(t =>
                     {
+                        // A converter that throws faults the task before success is set and the
+                        // file is listed.
+                        if (t.IsFaulted)
+                        {
+                            success = false;
+                            errorFileList.Add(fileItem.FilePath);
+                        }
                         if (success)
                         {
                             runOnUI(() =>
@@ -495,7 +502,8 @@ namespace OFD_Prisabex
                 if (result == WinForms.DialogResult.OK)
                 {
                     string selectedPath = folderDialog.SelectedPath;
-                    OutputPath = selectedPath;
+                    // The converter's own subfolder is appended to the chosen path.
+                    OutputPath = Path.Combine(selectedPath, "全方位OFD转换器");
                 }
             }
         }
@@ -562,8 +570,6 @@ namespace OFD_Prisabex
                         isSourcePath = false;
                         bdrGoToOutputPath.Visibility = Visibility.Visible;
                         CmbItem_setOutputPath();
-                        // The converter's own subfolder is always appended to the chosen path.
-                        OutputPath = Path.Combine(OutputPath, "全方位OFD转换器");
                         // Jumping back to the first item shows the new OutputPath. This re-enters
                         // this handler with "OutputPath", which keeps the open-folder link
                         // visible.

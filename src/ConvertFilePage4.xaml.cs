@@ -150,9 +150,10 @@ namespace OFD_Prisabex
                         Dispatcher.Invoke(() =>
                         {
                             fileItem.visiable = false;
-                            fileItem.Status = t.Result ? "已完成" : "转换失败";
+                            fileItem.Status = !t.IsFaulted && t.Result ? "已完成" : "转换失败";
                         });
-                        if (!t.Result)
+                        // A converter that throws faults the task, and the file counts as failed.
+                        if (t.IsFaulted || !t.Result)
                         {
                             lock (errorFileList)
                             {
