@@ -165,6 +165,8 @@ namespace OFD_Prisabex
             FileFrame.Content = _selectedPage;
             bdrDeleteAll.Visibility = Visibility.Visible;
 
+            // Called on every load and mode switch; the handler is kept once.
+            FileFrame.SizeChanged -= FileFrame_SizeChanged;
             FileFrame.SizeChanged += FileFrame_SizeChanged;
         }
 
@@ -472,6 +474,7 @@ namespace OFD_Prisabex
 
                 if (openFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
+                    openFileDialog.Dispose();
                     return;
                 }
 
@@ -534,10 +537,19 @@ namespace OFD_Prisabex
             if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // Searches every subfolder; a folder holding only nested files is still imported.
-                string[] files = Directory.GetFiles(folderBrowserDialog.SelectedPath, "*", SearchOption.AllDirectories);
+                // A subfolder that can't be read, as in C:\, stops the search and leaves files null.
+                string[] files = null;
+                try
+                {
+                    files = Directory.GetFiles(folderBrowserDialog.SelectedPath, "*", SearchOption.AllDirectories);
+                }
+                catch (UnauthorizedAccessException ex)
+                {
+                    App.LogException(ex);
+                }
 
-                // A folder with no files at all gets a notice; a folder whose files are all
-                // unsupported goes to the error window instead.
+                // A folder with no files at all, or one that can't be read, gets a notice; a folder
+                // whose files are all unsupported goes to the error window instead.
                 if(files == null || files.Length == 0)  //不存在文件时弹出提示
                 {
                     HintWindow hint = new HintWindow(App.mainWindow);
@@ -546,6 +558,7 @@ namespace OFD_Prisabex
                     hint.hideCancelButton();
                     hint.ShowDialog();
 
+                    folderBrowserDialog.Dispose();
                     return;
                 }
 

@@ -40,6 +40,8 @@ namespace OFD_Prisabex
                     _dragHelper.AddHook();
 
                     // 订阅文件拖动事件
+                    // The page loads again on each mode switch; one handler is kept.
+                    _dragHelper.DragDrop -= DragHelper_DragDrop;
                     _dragHelper.DragDrop += DragHelper_DragDrop;
                 }
             }
