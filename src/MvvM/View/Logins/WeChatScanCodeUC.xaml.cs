@@ -39,6 +39,12 @@ namespace OFD_Prisabex.MvvM.View.Logins
         /// </summary>
         private bool IsScanCode = false;
 
+        /// <summary>
+        /// Whether browser_wxcode's DocumentCompleted handler has been added; Loaded runs again
+        /// each time the control is shown, and one handler is kept.
+        /// </summary>
+        private bool IsDocumentCompletedAdded = false;
+
         private readonly string app_dir = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
 
         private GeckoWebBrowser browser_wxcode;
@@ -111,6 +117,11 @@ namespace OFD_Prisabex.MvvM.View.Logins
                 CreateQR();
             }
 
+            if (IsDocumentCompletedAdded)
+            {
+                return;
+            }
+            IsDocumentCompletedAdded = true;
             browser_wxcode.DocumentCompleted += (s,eg) =>
             {
                 try
@@ -155,6 +166,8 @@ namespace OFD_Prisabex.MvvM.View.Logins
         private void CreateQR()
         {
             state = Guid.NewGuid().ToString("N");
+            // The QR code of the new state is read again from the page that loads.
+            src = "";
             string uri = $"https://open.weixin.qq.com/connect/qrconnect?appid={AppID}&redirect_uri={Uri.EscapeDataString(RedirectUri)}&response_type=code&scope=snsapi_login&state={state}#wechat_redirect";
             try
             {
@@ -187,6 +200,7 @@ namespace OFD_Prisabex.MvvM.View.Logins
                     OAuth_Token token = JsonConvert.DeserializeObject<OAuth_Token>(str);
                     if (string.IsNullOrWhiteSpace(token.openid))
                     {
+                        FailureChange?.Invoke();
                         return;
                     }
                     string str2 = HttpHelper.Get($"https://api.weixin.qq.com/sns/userinfo?access_token={token.access_token}&openid={token.openid}", null);
@@ -267,6 +281,14 @@ namespace OFD_Prisabex.MvvM.View.Logins
                             FailureChange?.Invoke();
                         }
                     }
+                    else
+                    {
+                        FailureChange?.Invoke();
+                    }
+                }
+                else
+                {
+                    FailureChange?.Invoke();
                 }
             }
             else
