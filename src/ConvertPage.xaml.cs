@@ -201,8 +201,6 @@ namespace OFD_Prisabex
                     _acceptFiles.UnionWith(new[] { ".png", ".jpg", ".bmp", ".tiff" });
                     break;
             }
-
-            string acceptFilesString = string.Join(", ", _acceptFiles);
         }
 
         /// <summary>
@@ -285,7 +283,7 @@ namespace OFD_Prisabex
             _btnCurrentOption = clickButton;
             // The option number comes from the button's name, so renaming btnOption1 to btnOption4
             // in XAML changes which mode runs.
-            int option = App.ExtractNumberFromButtonName(clickButton.Name.ToString());
+            int option = App.ExtractNumberFromButtonName(clickButton.Name);
 
             // This must come before setOptionText and clearAll, which both read _selectedOption.
             setSelectedOption(option);
@@ -405,20 +403,20 @@ namespace OFD_Prisabex
 
             // False is treated by callers as a duplicate. It also stays false when no option 1 to
             // 4 is selected.
-            bool flag = false;
+            bool added = false;
             switch(_selectedOption)
             {
                 case 1:
-                    flag = _convertFilePage.addFileItem(selectedFilePath, size);
+                    added = _convertFilePage.addFileItem(selectedFilePath, size);
                     break;
                 case 2:
-                    flag = _convertFilePage2.addFileItem(selectedFilePath, size);
+                    added = _convertFilePage2.addFileItem(selectedFilePath, size);
                     break;
                 case 3:
-                    flag = _convertFilePage3.addFileItem(selectedFilePath, size);
+                    added = _convertFilePage3.addFileItem(selectedFilePath, size);
                     break;
                 case 4:
-                    flag = _convertFilePage4.addFileItem(selectedFilePath, size);
+                    added = _convertFilePage4.addFileItem(selectedFilePath, size);
                     break;
             }
 
@@ -426,7 +424,7 @@ namespace OFD_Prisabex
 
             setConvertFilePage(_selectedOption);
 
-            return flag;
+            return added;
         }
 
         public void Mouse_addFileClick(object sender, MouseButtonEventArgs e)
@@ -444,28 +442,28 @@ namespace OFD_Prisabex
                 // selects.
                 if (_acceptFiles != null && _acceptFiles.Count > 0)
                 {
-                    List<string> ls = new List<string>();
-                    string fileExtersions = "";
+                    List<string> filters = new List<string>();
+                    string fileExtensions = "";
                     foreach (var f in _acceptFiles)
                     {
                         // Extensions in the set carry a leading dot; the filter pattern needs it
                         // removed.
-                        string st = f.TrimStart('.').ToLower();  //将点去除并设置为小写
-                        string sttr = st.ToUpper() + " files";
-                        ls.Add(sttr + " (*." + st + ")|*." + st);
-                        fileExtersions += "*." + st + ";";
+                        string extension = f.TrimStart('.').ToLower();  //将点去除并设置为小写
+                        string description = extension.ToUpper() + " files";
+                        filters.Add(description + " (*." + extension + ")|*." + extension);
+                        fileExtensions += "*." + extension + ";";
                     }
 
                     // 正确的末尾处理
-                    if (fileExtersions.EndsWith(";"))
+                    if (fileExtensions.EndsWith(";"))
                     {
-                        fileExtersions = fileExtersions.Substring(0, fileExtersions.Length - 1);
+                        fileExtensions = fileExtensions.Substring(0, fileExtensions.Length - 1);
                     }
 
-                    ls.Insert(0, "file (" + fileExtersions + ")|" + fileExtersions);
-                    ls.Add("All Files (*.*)|*.*");
+                    filters.Insert(0, "file (" + fileExtensions + ")|" + fileExtensions);
+                    filters.Add("All Files (*.*)|*.*");
 
-                    openFileDialog.Filter = string.Join("|", ls.ToArray());
+                    openFileDialog.Filter = string.Join("|", filters.ToArray());
                 }
                 else
                 {
@@ -515,7 +513,7 @@ namespace OFD_Prisabex
 
                 if (noAcceptFiles.Count > 0 || overlapFiles.Count > 0)
                 {
-                    errorWindow.ShowOverlap();
+                    errorWindow.ShowOverlay();
                     errorWindow.ShowDialog();
                 }
 
@@ -595,7 +593,7 @@ namespace OFD_Prisabex
 
                 if (noAcceptFiles.Count > 0 || overlapFiles.Count > 0)
                 {
-                    errorWindow.ShowOverlap();
+                    errorWindow.ShowOverlay();
                     errorWindow.ShowDialog();
                 }
 
@@ -633,26 +631,26 @@ namespace OFD_Prisabex
 
         public void Mouse_deleteAll(object sender, MouseButtonEventArgs e)
         {
-            bool IsConverting = false;
+            bool isConverting = false;
 
             switch (_selectedOption)
             {
                 case 1:
-                    IsConverting = _convertFilePage.isConvert();
+                    isConverting = _convertFilePage.isConvert();
                     break;
                 case 2:
-                    IsConverting = _convertFilePage2.isConvert();
+                    isConverting = _convertFilePage2.isConvert();
                     break;
                 case 3:
-                    IsConverting = _convertFilePage3.isConvert();
+                    isConverting = _convertFilePage3.isConvert();
                     break;
                 case 4:
-                    IsConverting = _convertFilePage4.isConvert();
+                    isConverting = _convertFilePage4.isConvert();
                     break;
             }
 
             // Clearing is refused while the current page reports a conversion in progress.
-            if (IsConverting)
+            if (isConverting)
             {
                 HintWindow hint = new HintWindow(App.mainWindow);
 
@@ -679,8 +677,6 @@ namespace OFD_Prisabex
         /// </summary>
         private bool IsAcceptedFile(string filePath)   //检查文件格式是否合法
         {
-            string acceptFilesString = string.Join(", ", _acceptFiles);
-
             if (_acceptFiles == null || _acceptFiles.Count == 0)
             {
                 return true;

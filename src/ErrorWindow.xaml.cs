@@ -48,7 +48,7 @@ namespace OFD_Prisabex
             }
         }
 
-        public void ShowOverlap()
+        public void ShowOverlay()
         {
             m_MainWindow.ShowOverlay();
         }
