@@ -308,12 +308,11 @@ namespace OFD_Prisabex
                     // clicking the same one replays the selection animation.
                     if (_currentBorder != null && _currentBorder != border)
                     {
-                        Border innerBorder1 = (_currentBorder.Child as StackPanel)?.Children[0] as Border;
-                        innerBorder1.Background = new SolidColorBrush(Colors.White);
-                        if (innerBorder1 != null) AnimateSelection(innerBorder1, false);
+                        Border previousInnerBorder = (_currentBorder.Child as StackPanel)?.Children[0] as Border;
+                        previousInnerBorder.Background = new SolidColorBrush(Colors.White);
+                        if (previousInnerBorder != null) AnimateSelection(previousInnerBorder, false);
                     }
-                    Border innerBorder2 = (border.Child as StackPanel)?.Children[0] as Border;
-                    innerBorder2.Background = new SolidColorBrush(Colors.Blue);
+                    innerBorder.Background = new SolidColorBrush(Colors.Blue);
                     AnimateSelection(innerBorder, true);
                     _currentBorder = border;
                     // Tags 1, 2 and 3 in the XAML stand for PDF, Word and TXT and must match the

@@ -144,8 +144,8 @@ namespace OFD_Prisabex
         {
             // Duplicates are matched by an exact, case-sensitive comparison of the path string. A
             // repeated path is not added and the method returns false.
-            bool isExistInt = FileItems.Any(item => item.FilePath == path);
-            if (!isExistInt)
+            bool isExist = FileItems.Any(item => item.FilePath == path);
+            if (!isExist)
             {
                 string fileName = System.IO.Path.GetFileName(path);
                 FileItems.Add(new FileItem { FilePath = path, FileName = fileName ,Size = size , Status = "待处理"});
@@ -203,16 +203,16 @@ namespace OFD_Prisabex
         }
         private void Border_OpenOutputPathClick(object sender, MouseButtonEventArgs e)
         {
-            string _path = OutputPath;
-            // 方法1：使用Directory.Exists直接检查文件夹
-            if (Directory.Exists(_path))
+            string path = OutputPath;
+            // 使用Directory.Exists直接检查文件夹
+            if (Directory.Exists(path))
             {
-                Process.Start("explorer.exe", _path);
+                Process.Start("explorer.exe", path);
             }
-            else if (File.Exists(_path)) // 方法2：检查是否为文件，若为文件则打开所在文件夹并选中文件
+            else if (File.Exists(path)) // 检查是否为文件，若为文件则打开所在文件夹并选中文件
             {
                 // When the path is a file, Explorer opens its folder with the file selected.
-                Process.Start("explorer.exe", $"/select,\"{_path}\"");
+                Process.Start("explorer.exe", $"/select,\"{path}\"");
             }
         }
         private void Button_startConvertAll(object sender, RoutedEventArgs e)

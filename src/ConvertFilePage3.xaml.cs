@@ -39,10 +39,10 @@ namespace OFD_Prisabex
         }
         public int ConvertPageNum
         {
-            get { return _convertNum; }
+            get { return _convertPageNum; }
             set
             {
-                _convertNum = value;
+                _convertPageNum = value;
                 OnPropertyChanged(nameof(ConvertPageNum));
             }
         }
@@ -56,8 +56,8 @@ namespace OFD_Prisabex
         public string _outputFilePath = "";
         private int _currentOption = -1; // 记录当前选中的输出格式
         private bool isLongImageMode = true; //长图（端）模式
-        private bool isVerticalModeImagemode = true; //竖图模式
-        private int _convertNum = 10; //长图模式连接长图端数
+        private bool isVerticalImageMode = true; //竖图模式
+        private int _convertPageNum = 10; //长图模式连接长图端数
         private bool isSourcePath = false;
         public ConvertFilePage3(ConvertPage convertPage)
         {
@@ -82,7 +82,7 @@ namespace OFD_Prisabex
             _currentOption = 1;
             // The option's round indicator is the first child of its StackPanel. JPG starts
             // selected to match _currentOption = 1.
-            Border defaultBorder = ((bdrJpgOption.Child as StackPanel)?.Children[0] as Border);
+            Border defaultBorder = (bdrJpgOption.Child as StackPanel)?.Children[0] as Border;
             defaultBorder.Background = new SolidColorBrush(Colors.Blue);
             AnimateSelection(defaultBorder, true);
             _convertPage = convertPage;
@@ -270,7 +270,7 @@ namespace OFD_Prisabex
                             AnimateSelection(oldBorder, false);
                         }
                     }
-                    (((border.Child as StackPanel)?.Children[0] as Border)).Background = new SolidColorBrush(Colors.Blue);
+                    newBorder.Background = new SolidColorBrush(Colors.Blue);
                     AnimateSelection(newBorder, true);
                     _currentBorder = border;
                     // Tags other than 1 and 2 move the highlight but keep the previous
@@ -358,7 +358,7 @@ namespace OFD_Prisabex
                     FileItem fileItem = FileItems[index++];
                     runOnUI(() =>
                     {
-                        fileItem.Status = $"处理中";
+                        fileItem.Status = "处理中";
                         fileItem.visiable = true;
                         fileItem.progress = 0;
                     });
@@ -387,7 +387,7 @@ namespace OFD_Prisabex
 
                     Task.Factory.StartNew(() =>
                     {
-                        string strFlag = @"\";
+                        string separator = @"\";
                         switch (_currentOption)
                         {
                             case 1: // JPG
@@ -398,19 +398,19 @@ namespace OFD_Prisabex
                                     // For "a.ofd" and folder "D:\out", this checks "D:\out\a.jpg"
                                     // first and otherwise falls back to the first numbered file
                                     // "D:\out\a_1.jpg".
-                                    outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + ".jpg");
+                                    outputPath = Path.Combine(folder + separator + fileNameWithoutExt + ".jpg");
                                     if (!File.Exists(outputPath))
                                     {
-                                        outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + "_1.jpg");
+                                        outputPath = Path.Combine(folder + separator + fileNameWithoutExt + "_1.jpg");
                                     }
                                 }
                                 else
                                 {
-                                    success = ofdConverter.ConvertOfdToLongImage(fileItem.FilePath, "jpg", folder, isVerticalModeImagemode, ConvertPageNum, progress, isVip);
-                                    outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + ".jpg");
+                                    success = ofdConverter.ConvertOfdToLongImage(fileItem.FilePath, "jpg", folder, isVerticalImageMode, ConvertPageNum, progress, isVip);
+                                    outputPath = Path.Combine(folder + separator + fileNameWithoutExt + ".jpg");
                                     if (!File.Exists(outputPath))
                                     {
-                                        outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + "_1.jpg");
+                                        outputPath = Path.Combine(folder + separator + fileNameWithoutExt + "_1.jpg");
                                     }
                                 }
                                 break;
@@ -418,19 +418,19 @@ namespace OFD_Prisabex
                                 if (!isLongImageMode)
                                 {
                                     success = ofdConverter.ConvertOfdToImage(fileItem.FilePath, "png", folder, progress, isVip);
-                                    outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + ".png");
+                                    outputPath = Path.Combine(folder + separator + fileNameWithoutExt + ".png");
                                     if (!File.Exists(outputPath))
                                     {
-                                        outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + "_1.png");
+                                        outputPath = Path.Combine(folder + separator + fileNameWithoutExt + "_1.png");
                                     }
                                 }
                                 else
                                 {
-                                    success = ofdConverter.ConvertOfdToLongImage(fileItem.FilePath, "png", folder, isVerticalModeImagemode, ConvertPageNum, progress, isVip);
-                                    outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + ".png");
+                                    success = ofdConverter.ConvertOfdToLongImage(fileItem.FilePath, "png", folder, isVerticalImageMode, ConvertPageNum, progress, isVip);
+                                    outputPath = Path.Combine(folder + separator + fileNameWithoutExt + ".png");
                                     if (!File.Exists(outputPath))
                                     {
-                                        outputPath = Path.Combine(folder + strFlag + fileNameWithoutExt + "_1.png");
+                                        outputPath = Path.Combine(folder + separator + fileNameWithoutExt + "_1.png");
                                     }
                                 }
                                 break;
@@ -588,10 +588,10 @@ namespace OFD_Prisabex
                 switch (value)
                 {
                     case "Vertical":
-                        isVerticalModeImagemode = true;
+                        isVerticalImageMode = true;
                         break;
                     case "Horizontal":
-                        isVerticalModeImagemode = false;
+                        isVerticalImageMode = false;
                         break;
                     default:
                         break;
