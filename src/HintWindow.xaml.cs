@@ -23,10 +23,10 @@ namespace OFD_Prisabex
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
-            double d = 10.0;
+            double cornerRadius = 10.0;
             // Radius 10 matches the border's CornerRadius, so content is clipped to the rounded
             // corners; sizes are read on Loaded, after layout.
-            this.WindowBorder.Clip = new RectangleGeometry(new Rect(0.0, 0.0, this.ActualWidth, this.ActualHeight), d, d);
+            this.WindowBorder.Clip = new RectangleGeometry(new Rect(0.0, 0.0, this.ActualWidth, this.ActualHeight), cornerRadius, cornerRadius);
         }
 
         public void setMessage(string text)
@@ -42,14 +42,14 @@ namespace OFD_Prisabex
         private void Button_CancelClick(object sender, RoutedEventArgs e)
         {
             // Setting DialogResult requires the window to be shown with ShowDialog.
-            this.DialogResult = new bool?(false);
+            this.DialogResult = false;
             this.m_MainWindow.HideOverlay();
             this.Close();
         }
 
         private void Button_SureClick(object sender, RoutedEventArgs e)
         {
-            this.DialogResult = new bool?(true);
+            this.DialogResult = true;
             this.m_MainWindow.HideOverlay();
             this.Close();
         }

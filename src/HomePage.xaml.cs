@@ -26,7 +26,7 @@ namespace OFD_Prisabex
             _mainWindow.setPage(2);
 
             // The option number comes from the border name, bdrOption1 to bdrOption4 in XAML.
-            int number = App.ExtractNumberFromButtonName(clickBorder.Name.ToString());
+            int number = App.ExtractNumberFromButtonName(clickBorder.Name);
             _mainWindow.setOption(number);
         }
 

@@ -140,8 +140,6 @@ namespace OFD_Prisabex
 
         private void Button_Close(object sender, RoutedEventArgs e)
         {
-            var window = (MainWindow)Application.Current.MainWindow;
-
             var hintWindow = new HintWindow(App.mainWindow);
             hintWindow.setMessage("是否退出客户端?");
             bool? dialogResult = hintWindow.ShowDialog();
@@ -180,7 +178,6 @@ namespace OFD_Prisabex
             }
             else
             {
-                Rect workArea = SystemParameters.WorkArea;
                 this.Left = _restoreBounds.Left;
                 this.Top = _restoreBounds.Top;
                 this.Width = _restoreBounds.Width;
