@@ -92,18 +92,18 @@ namespace OFD_Prisabex.MvvM.View.Logins
             System.Windows.Forms.Panel panel = new System.Windows.Forms.Panel();
             panel.Controls.Add(browser_wxcode2);
 
-            string location_string = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string coleman = @"Geckofx\DefaultProfile\cert8.db";
-            string xin = System.IO.Path.Combine(location_string, coleman);
-            string app_diryin = AssemblyInfoHelpBase.BaseDirectory;
-            app_diryin = System.IO.Path.Combine(app_diryin, "cert8.db");
-            if (System.IO.File.Exists(xin))
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string profileCertFile = @"Geckofx\DefaultProfile\cert8.db";
+            string profileCertPath = System.IO.Path.Combine(localAppData, profileCertFile);
+            string bundledCertPath = AssemblyInfoHelpBase.BaseDirectory;
+            bundledCertPath = System.IO.Path.Combine(bundledCertPath, "cert8.db");
+            if (System.IO.File.Exists(profileCertPath))
             {
-                System.IO.File.Copy(app_diryin, xin, true);
+                System.IO.File.Copy(bundledCertPath, profileCertPath, true);
             }
             else
             {
-                System.IO.File.Copy(app_diryin, xin);
+                System.IO.File.Copy(bundledCertPath, profileCertPath);
             }
             windowsFormsHost.Child = panel;
             gridLoading.Visibility = Visibility.Visible;
@@ -130,14 +130,14 @@ namespace OFD_Prisabex.MvvM.View.Logins
                     {
                         if (browser_wxcode.Document != null && browser_wxcode.Document.Images.Length > 0)
                         {
-                            var ubb = browser_wxcode.Document.Images[0].OuterHtml;
-                            if (!string.IsNullOrEmpty(ubb))
+                            var imageHtml = browser_wxcode.Document.Images[0].OuterHtml;
+                            if (!string.IsNullOrEmpty(imageHtml))
                             {
-                                string[] str = GetHtmlImageUrlList(ubb);
-                                if (str != null && str.Length > 0)
+                                string[] imageUrls = GetHtmlImageUrlList(imageHtml);
+                                if (imageUrls != null && imageUrls.Length > 0)
                                 {
                                     //获取链接二维码
-                                    src = "https://open.weixin.qq.com" + str[0];
+                                    src = "https://open.weixin.qq.com" + imageUrls[0];
                                     //显示二维码图片
                                     browser_wxcode2.Navigate(src);
                                 }
@@ -194,24 +194,24 @@ namespace OFD_Prisabex.MvvM.View.Logins
             }
             if (!string.IsNullOrEmpty(code))
             {
-                string str = HttpHelper.Get($"https://api.weixin.qq.com/sns/oauth2/access_token?appid={AppID}&secret={AppSecret}&code={Uri.EscapeDataString(code)}&grant_type=authorization_code", null);
-                if (!string.IsNullOrEmpty(str))
+                string tokenReply = HttpHelper.Get($"https://api.weixin.qq.com/sns/oauth2/access_token?appid={AppID}&secret={AppSecret}&code={Uri.EscapeDataString(code)}&grant_type=authorization_code", null);
+                if (!string.IsNullOrEmpty(tokenReply))
                 {
-                    OAuth_Token token = JsonConvert.DeserializeObject<OAuth_Token>(str);
+                    OAuth_Token token = JsonConvert.DeserializeObject<OAuth_Token>(tokenReply);
                     if (string.IsNullOrWhiteSpace(token.openid))
                     {
                         FailureChange?.Invoke();
                         return;
                     }
-                    string str2 = HttpHelper.Get($"https://api.weixin.qq.com/sns/userinfo?access_token={token.access_token}&openid={token.openid}", null);
-                    if (!string.IsNullOrEmpty(str2))
+                    string userInfoReply = HttpHelper.Get($"https://api.weixin.qq.com/sns/userinfo?access_token={token.access_token}&openid={token.openid}", null);
+                    if (!string.IsNullOrEmpty(userInfoReply))
                     {
-                        OAuth_UserInfo userInfo = JsonConvert.DeserializeObject<OAuth_UserInfo>(str2);
-                        string code2 = AssemblyInfoHelpBase.DeviceCode;
-                        var headDic = new Dictionary<string, string>
+                        OAuth_UserInfo userInfo = JsonConvert.DeserializeObject<OAuth_UserInfo>(userInfoReply);
+                        string deviceCode = AssemblyInfoHelpBase.DeviceCode;
+                        var form = new Dictionary<string, string>
                         {
                             { "openid", userInfo.openid },
-                            { "code", code2 },
+                            { "code", deviceCode },
                             { "username", userInfo.nickname },
                             { "logintype", "2" },
                             { "key", "YOUR_USERS_API_KEY"},
@@ -221,28 +221,28 @@ namespace OFD_Prisabex.MvvM.View.Logins
                         //存在传入openid【判断是否注册过】
                         if (!string.IsNullOrWhiteSpace(SettingsDefaultHelpBase.OpenVipGuid))
                         {
-                            headDic["openid"] = SettingsDefaultHelpBase.OpenVipGuid;
+                            form["openid"] = SettingsDefaultHelpBase.OpenVipGuid;
                         }
-                        var upload_dic = HttpHelper.ToFormUrlEncodedString(headDic);
-                        var xAuthor = HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/users.ashx", upload_dic);
+                        var body = HttpHelper.ToFormUrlEncodedString(form);
+                        var usersReply = HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/users.ashx", body);
 
-                        LoginStateModel LSM = JsonConvert.DeserializeObject<LoginStateModel>(xAuthor);
-                        if (LSM != null && LSM.result == 200)
+                        LoginStateModel loginState = JsonConvert.DeserializeObject<LoginStateModel>(usersReply);
+                        if (loginState != null && loginState.result == 200)
                         {
                             UserConfingModel config = new UserConfingModel()
                             {
                                 username = userInfo.nickname,
                                 logintype = "2",
                                 openid = userInfo.openid,
-                                code = code2,
-                                isreg = LSM.isreg,
-                                expiretime = LSM.expiretime
+                                code = deviceCode,
+                                isreg = loginState.isreg,
+                                expiretime = loginState.expiretime
                             };
 
                             //存在传入openid【判断是否注册过】 更新openid
                             if (!string.IsNullOrWhiteSpace(SettingsDefaultHelpBase.OpenVipGuid))
                             {
-                                string upload_dic2 = HttpHelper.ToFormUrlEncodedString(new Dictionary<string, string>
+                                string loginUidBody = HttpHelper.ToFormUrlEncodedString(new Dictionary<string, string>
                                 {
                                   { "key","YOUR_LOGIN_UID_API_KEY"},
                                   { "newUserid",userInfo.openid},
@@ -250,28 +250,28 @@ namespace OFD_Prisabex.MvvM.View.Logins
                                   { "ptype",AssemblyInfoHelpBase.Ptype},
                                   { "username",userInfo.nickname}
                                 });
-                                var xAuthor2 = HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/loginuid.ashx", upload_dic2);
+                                HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/loginuid.ashx", loginUidBody);
                                 OpenVipGuidHelperBase.SetOpenVipGuidData(string.Empty);
                                 SettingsDefaultHelpBase.OpenVipGuid = string.Empty;
-                                headDic["openid"] = userInfo.openid;
-                                var upload_dic3 = HttpHelper.ToFormUrlEncodedString(headDic);
-                                var xAuthor3 = HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/users.ashx", upload_dic3);
-                                LoginStateModel LSM2 = JsonConvert.DeserializeObject<LoginStateModel>(xAuthor3);
+                                form["openid"] = userInfo.openid;
+                                var newBody = HttpHelper.ToFormUrlEncodedString(form);
+                                var newUsersReply = HttpHelper.PostFormUrlEncoded("http://www.converter-service.example/newproject/users.ashx", newBody);
+                                LoginStateModel newLoginState = JsonConvert.DeserializeObject<LoginStateModel>(newUsersReply);
 
                                 config = new UserConfingModel()
                                 {
                                     username = userInfo.nickname,
                                     logintype = "2",
                                     openid = userInfo.openid,
-                                    code = code2,
-                                    isreg = LSM2.isreg,
-                                    expiretime = LSM2.expiretime,
+                                    code = deviceCode,
+                                    isreg = newLoginState.isreg,
+                                    expiretime = newLoginState.expiretime,
                                 };
                             }
 
-                            var JsonInfo = JsonConvert.SerializeObject(config);
-                            string strInfo = EncryptionHelperBase.Encrypt(JsonInfo);
-                            UserConfigHelperBase.SetUserData(strInfo);
+                            var json = JsonConvert.SerializeObject(config);
+                            string encrypted = EncryptionHelperBase.Encrypt(json);
+                            UserConfigHelperBase.SetUserData(encrypted);
                             //记录登录状态
                             AssemblyInfoHelpBase.UserConfig = config;
                             ScanCodeSuccessChange?.Invoke();
