@@ -465,7 +465,7 @@ namespace OFD_Prisabex
         /// Runs synchronously and returns only after the PDF is saved; it simulates 50..90 progress
         /// meanwhile.
         /// </summary>
-        public static bool ConvertTxtToPdfAsync(string txtFilePath, string pdfFilePath, IProgress<int> progress)
+        public static bool ConvertTxtToPdf(string txtFilePath, string pdfFilePath, IProgress<int> progress)
         {
             var linkedTokenSource = new CancellationTokenSource();
             CancellationToken token = linkedTokenSource.Token;
@@ -523,7 +523,7 @@ namespace OFD_Prisabex
             string tempPdfPath = NewTempPdfPath();
             try
             {
-                if (!ConvertTxtToPdfAsync(txtFilePath, tempPdfPath, progress))
+                if (!ConvertTxtToPdf(txtFilePath, tempPdfPath, progress))
                 {
                     return false;
                 }
@@ -575,14 +575,14 @@ namespace OFD_Prisabex
         /// Goes through a new PDF in the system temp folder, then applies the same page rule as
         /// ConvertPdfToOfd.
         /// </summary>
-        public static bool ConvertDocxToOfd(string txtFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
+        public static bool ConvertDocxToOfd(string docxFilePath, string ofdFilePath, IProgress<int> progress, bool isVip = true)
         {
             try
             {
-                using (var input = new FileStream(txtFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (var input = new FileStream(docxFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var pdfFilePath = NewTempPdfPath();
-                    bool success = ConvertDocxToPdf(txtFilePath, pdfFilePath, progress) && ConvertPdfToOfd(pdfFilePath, ofdFilePath, progress, isVip);
+                    bool success = ConvertDocxToPdf(docxFilePath, pdfFilePath, progress) && ConvertPdfToOfd(pdfFilePath, ofdFilePath, progress, isVip);
                     File.Delete(pdfFilePath);
                     return success;
                 }
@@ -608,7 +608,6 @@ namespace OFD_Prisabex
                 {
                     Aspose.Cells.Workbook excelWorkbook = new Aspose.Cells.Workbook(input);
                     Aspose.Cells.PdfSaveOptions options = new Aspose.Cells.PdfSaveOptions();
-                    int totalSheets = excelWorkbook.Worksheets.Count;
                     excelWorkbook.Save(pdfFilePath, options);
                 }
                 linkedTokenSource.Cancel();
@@ -762,10 +761,10 @@ namespace OFD_Prisabex
 
         /// <summary>
         /// Renders every page at 150 DPI and joins groups of pages into merged images named &lt;pdf
-        /// name&gt;_&lt;n&gt;.&lt;format&gt;. IsVerticalImagemode stacks them top to bottom;
+        /// name&gt;_&lt;n&gt;.&lt;format&gt;. isVerticalImageMode stacks them top to bottom;
         /// otherwise they run left to right.
         /// </summary>
-        public static bool ConvertPdfToLongImage(string pdfFilePath, string outputFolder, string imageFormat, bool IsVerticalImagemode, int page, IProgress<int> progress)
+        public static bool ConvertPdfToLongImage(string pdfFilePath, string outputFolder, string imageFormat, bool isVerticalImageMode, int page, IProgress<int> progress)
         {
             try
             {
@@ -820,7 +819,7 @@ namespace OFD_Prisabex
                         {
                             string mergedImageName = $"{baseName}_{filecount}.{format}";
                             string mergedImagePath = Path.Combine(outputFolder, mergedImageName);
-                            if (IsVerticalImagemode)
+                            if (isVerticalImageMode)
                             {
                                 if (!MergeImagesVertically(tempImagePaths.ToArray(), mergedImagePath))
                                 {
@@ -1120,7 +1119,7 @@ namespace OFD_Prisabex
                         // Integer math gives 842 * 150 / 72 = 1754 scaled pixels per slice in
                         // either orientation. The 3098 px example therefore needs ceil(3098 /
                         // 1754) = 2 pages.
-                        int segmentSize = (int)((isVertical ? pageHeight : pageWidth) * 150 / 72);
+                        int segmentSize = (isVertical ? pageHeight : pageWidth) * 150 / 72;
                         int segmentCount = (int)Math.Ceiling(isVertical ? (double)scaledHeight / segmentSize : (double)scaledWidth / segmentSize);
 
                         int dpi = 150;
@@ -1162,7 +1161,7 @@ namespace OFD_Prisabex
                                 // The bitmap is tagged 150 DPI to match the 150 px per inch used
                                 // to size it. The stamp is then stretched over the full page in
                                 // points, so 1239 x 1754 px fills 595 x 842 pt.
-                                pageBmp.SetResolution(150, 150);
+                                pageBmp.SetResolution(dpi, dpi);
                                 pageBmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                                 ms.Seek(0, SeekOrigin.Begin);
 

@@ -1,5 +1,4 @@
-// Stand-in for Aspose.Cells' WorksheetCollection: the workbook's sheets, of which the app reads
-// only the count.
+// Stand-in for Aspose.Cells' WorksheetCollection: the workbook's sheets, read when it is saved.
 using System.Collections.Generic;
 
 namespace Aspose.Cells
@@ -8,10 +7,5 @@ namespace Aspose.Cells
     {
         // Each sheet's name and its rows of cell text.
         internal List<(string Name, List<List<string>> Rows)> Sheets { get; } = new List<(string Name, List<List<string>> Rows)>();
-
-        public int Count
-        {
-            get { return Sheets.Count; }
-        }
     }
 }
