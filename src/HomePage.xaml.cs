@@ -48,10 +48,10 @@ namespace OFD_Prisabex
 
         private void Mouse_Enter(object sender, MouseEventArgs e)
         {
-            DependencyObject stackPanel = sender as DependencyObject;
-            if (stackPanel != null)
+            DependencyObject card = sender as DependencyObject;
+            if (card != null)
             {
-                SetOpacityForTaggedElements(stackPanel, 1);
+                SetOpacityForTaggedElements(card, 1);
             }
 
             // The handler must be attached to a Grid, or this cast throws. The shadow goes on the
@@ -74,12 +74,12 @@ namespace OFD_Prisabex
 
         private void Mouse_Leave(object sender, MouseEventArgs e)
         {
-            DependencyObject stackPanel = sender as DependencyObject;
-            if (stackPanel != null)
+            DependencyObject card = sender as DependencyObject;
+            if (card != null)
             {
                 // 0.5 matches the tagged Grid's opacity in XAML, so leaving restores the resting
                 // look.
-                SetOpacityForTaggedElements(stackPanel, 0.5);
+                SetOpacityForTaggedElements(card, 0.5);
             }
 
             Border border = ((Grid)sender).Parent as Border;
